@@ -9,7 +9,7 @@ namespace NBSCLib
     /// Scope that plots eleven signal components as polylines onto an off-screen bitmap and copies
     /// it to the screen when painted.
     /// </summary>
-    public class ScopeControl_Simple : Control, IScope
+    public class ScopeControl_Simple : Control, IScope, IDisposable
     {
         /// <summary>
         /// Size of each point buffer. All eleven buffers share one write index, bufPtr.

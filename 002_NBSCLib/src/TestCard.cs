@@ -1,4 +1,3 @@
-using ConversionLibrary;
 using System.Drawing;
 
 namespace NBSCLib

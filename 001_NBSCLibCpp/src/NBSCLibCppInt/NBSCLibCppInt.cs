@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 
 namespace NBSCLibCppInt
@@ -18,6 +19,36 @@ namespace NBSCLibCppInt
         public int Repetitions => repetitions;
         public ValueType Size => size;
         public unsafe int* Pixels => pixels;
+
+        /// <summary>
+        /// The sum of repetitions apertures, each one pixel further right, with eight fractional
+        /// bits (weight * 256).
+        /// </summary>
+        public unsafe ApertureStampCppInt(int repetitions, NBSCLib.Aperture aperture)
+        {
+            this.repetitions = repetitions;
+            int width = aperture.Size.Width + repetitions - 1;
+            int height = aperture.Size.Height;
+            size = new Size(width, height);
+
+            pixels = (int*) Module1.@new((uint) (width * height * 4));
+            for (int x = 0; x < width; x++)
+            {
+                for (int y = 0; y < height; y++)
+                {
+                    double sum = 0.0;
+                    for (int i = 0; i < repetitions; i++)
+                    {
+                        if (x - i >= 0 && x - i < aperture.Size.Width)
+                        {
+                            sum += aperture.Pixels[x - i, y];
+                        }
+                    }
+
+                    pixels[x + y * width] = (int) Math.Round(sum * 256.0);
+                }
+            }
+        }
 
         private void dn()
         {
@@ -73,6 +104,114 @@ namespace NBSCLibCppInt
         private int pixelCount;
 
         private ApertureStampCppInt[] Stamps;
+
+        /// <summary>
+        /// The image is the raster scaled by rasterHeight plus twice the aperture size, as in
+        /// PixelOutBuffer.
+        /// </summary>
+        public unsafe PixelOutBufferCppInt(NBSCLib.Aperture aperture, int samplesPerLine, int rasterHeight, int lines)
+        {
+            this.aperture = aperture;
+            Size s = new Size(aperture.Size.Width * 2 + samplesPerLine * rasterHeight, aperture.Size.Height * 2 + lines * rasterHeight);
+            size = s;
+            pixelCount = s.Width * s.Height;
+
+            bufY = (byte*) Module1.@new((uint) (pixelCount * 4));
+            bufR = (int*) Module1.@new((uint) (pixelCount * 4));
+            bufG = (int*) Module1.@new((uint) (pixelCount * 4));
+            bufB = (int*) Module1.@new((uint) (pixelCount * 4));
+            Module1.memset(bufY, 0, (uint) (pixelCount * 4));
+            ClearBuffers();
+
+            bmpY = new Bitmap(s.Width, s.Height, PixelFormat.Format32bppRgb);
+
+            Stamps = new ApertureStampCppInt[rasterHeight * 2];
+            for (int x = 1; x < rasterHeight * 2; x++)
+            {
+                Stamps[x] = new ApertureStampCppInt(x, aperture);
+            }
+        }
+
+        /// <summary>
+        /// Adds a horizontal run of n pixels with its top-left corner at p; colours are held with
+        /// 1.0 as 255, so a stamp weight of 256 gives 255 after LimCC's shift.
+        /// </summary>
+        public unsafe void AddPixels(Point p, int n, double R, double G, double B)
+        {
+            if (n == 0)
+            {
+                return;
+            }
+
+            // Runs longer than the stamp table are stamped one aperture per pixel.
+            int count = 1;
+            if (n < Stamps.Length)
+            {
+                count = n;
+                n = 1;
+            }
+
+            ApertureStampCppInt ap = Stamps[count];
+            Size apSize = (Size) ap.Size;
+            Size s = (Size) size;
+            int r = (int) (R * 255.0);
+            int g = (int) (G * 255.0);
+            int b = (int) (B * 255.0);
+
+            for (int i = 0; i < n; i++)
+            {
+                int o = p.X + i + p.Y * s.Width;
+                for (int y = 0; y < apSize.Height; y++)
+                {
+                    int q = o;
+                    for (int x = 0; x < apSize.Width; x++)
+                    {
+                        if (q >= 0 && q < pixelCount)
+                        {
+                            int a = ap.Pixels[x + y * apSize.Width];
+                            bufR[q] += a * r;
+                            bufG[q] += a * g;
+                            bufB[q] += a * b;
+                        }
+
+                        q++;
+                    }
+
+                    o += s.Width;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Converts the planes to bytes in the bitmap's blue, green, red order and copies them
+        /// into the bitmap in one lock.
+        /// </summary>
+        public unsafe void BuffersToImage()
+        {
+            byte* d = bufY;
+            for (int i = 0; i < pixelCount; i++)
+            {
+                d[0] = LimCC(bufB[i]);
+                d[1] = LimCC(bufG[i]);
+                d[2] = LimCC(bufR[i]);
+                d += 4;
+            }
+
+            Size s = (Size) size;
+            BitmapData data = bmpY.LockBits(new Rectangle(Point.Empty, s), ImageLockMode.WriteOnly, PixelFormat.Format32bppRgb);
+            try
+            {
+                // Rows are copied one by one in case the bitmap pads them.
+                for (int y = 0; y < s.Height; y++)
+                {
+                    Module1.memcpy((byte*) data.Scan0 + (long) y * data.Stride, bufY + y * s.Width * 4, (uint) (s.Width * 4));
+                }
+            }
+            finally
+            {
+                bmpY.UnlockBits(data);
+            }
+        }
 
         private byte LimCC(int val)
         {
