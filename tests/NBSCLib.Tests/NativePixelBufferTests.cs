@@ -34,5 +34,22 @@ namespace NBSCLib.Tests
                 Assert.Equal(Color.FromArgb(0, 0, 0), image.GetPixel(120, 52));
             }
         }
+
+        [Fact]
+        public void DoubleBufferShowsColourWherePainted()
+        {
+            using (PixelOutBufferCpp buffer = new PixelOutBufferCpp(aperture, 120, 5, 32))
+            {
+                buffer.ClearBuffers();
+                for (int x = 100; x < 140; x += 5)
+                    buffer.AddPixels(new Point(x, 50), 5, 1, 0.5, 0);
+                buffer.BuffersToImage();
+
+                Bitmap image = (Bitmap)buffer.Image;
+                Color orange = image.GetPixel(120, 52);
+                Assert.True(orange.R > 250 && orange.G > 120 && orange.G < 130 && orange.B == 0, orange.ToString());
+                Assert.Equal(Color.FromArgb(0, 0, 0), image.GetPixel(120, 60));
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 
 namespace NBSCLibCpp
@@ -18,6 +19,35 @@ namespace NBSCLibCpp
         public int Repetitions => repetitions;
         public ValueType Size => size;
         public unsafe double* Pixels => pixels;
+
+        /// <summary>
+        /// The sum of repetitions apertures, each one pixel further right.
+        /// </summary>
+        public unsafe ApertureStampCpp(int repetitions, NBSCLib.Aperture aperture)
+        {
+            this.repetitions = repetitions;
+            int width = aperture.Size.Width + repetitions - 1;
+            int height = aperture.Size.Height;
+            size = new Size(width, height);
+
+            pixels = (double*) Module1.@new((uint) (width * height * 8));
+            for (int x = 0; x < width; x++)
+            {
+                for (int y = 0; y < height; y++)
+                {
+                    double sum = 0.0;
+                    for (int i = 0; i < repetitions; i++)
+                    {
+                        if (x - i >= 0 && x - i < aperture.Size.Width)
+                        {
+                            sum += aperture.Pixels[x - i, y];
+                        }
+                    }
+
+                    pixels[x + y * width] = sum;
+                }
+            }
+        }
 
         private void dj()
         {
@@ -77,6 +107,110 @@ namespace NBSCLibCpp
         private int pixelCount;
 
         private ApertureStampCpp[] Stamps;
+
+        /// <summary>
+        /// The image is the raster scaled by rasterHeight plus twice the aperture size, as in
+        /// PixelOutBuffer.
+        /// </summary>
+        public unsafe PixelOutBufferCpp(NBSCLib.Aperture aperture, int samplesPerLine, int rasterHeight, int lines)
+        {
+            this.aperture = aperture;
+            Size s = new Size(aperture.Size.Width * 2 + samplesPerLine * rasterHeight, aperture.Size.Height * 2 + lines * rasterHeight);
+            size = s;
+            pixelCount = s.Width * s.Height;
+
+            bufY = (byte*) Module1.@new((uint) (pixelCount * 4));
+            bufR = (double*) Module1.@new((uint) (pixelCount * 8));
+            bufG = (double*) Module1.@new((uint) (pixelCount * 8));
+            bufB = (double*) Module1.@new((uint) (pixelCount * 8));
+            Module1.memset(bufY, 0, (uint) (pixelCount * 4));
+            ClearBuffers();
+
+            bmpY = new Bitmap(s.Width, s.Height, PixelFormat.Format32bppRgb);
+
+            Stamps = new ApertureStampCpp[rasterHeight * 2];
+            for (int x = 1; x < rasterHeight * 2; x++)
+            {
+                Stamps[x] = new ApertureStampCpp(x, aperture);
+            }
+        }
+
+        /// <summary>
+        /// Adds a horizontal run of n pixels with its top-left corner at p.
+        /// </summary>
+        public unsafe void AddPixels(Point p, int n, double R, double G, double B)
+        {
+            if (n == 0)
+            {
+                return;
+            }
+
+            // Runs longer than the stamp table are stamped one aperture per pixel.
+            int count = 1;
+            if (n < Stamps.Length)
+            {
+                count = n;
+                n = 1;
+            }
+
+            ApertureStampCpp ap = Stamps[count];
+            Size apSize = (Size) ap.Size;
+            Size s = (Size) size;
+
+            for (int i = 0; i < n; i++)
+            {
+                int o = p.X + i + p.Y * s.Width;
+                for (int y = 0; y < apSize.Height; y++)
+                {
+                    int q = o;
+                    for (int x = 0; x < apSize.Width; x++)
+                    {
+                        if (q >= 0 && q < pixelCount)
+                        {
+                            double a = ap.Pixels[x + y * apSize.Width];
+                            bufR[q] += a * R;
+                            bufG[q] += a * G;
+                            bufB[q] += a * B;
+                        }
+
+                        q++;
+                    }
+
+                    o += s.Width;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Converts the planes to bytes in the bitmap's blue, green, red order and copies them
+        /// into the bitmap in one lock.
+        /// </summary>
+        public unsafe void BuffersToImage()
+        {
+            byte* d = bufY;
+            for (int i = 0; i < pixelCount; i++)
+            {
+                d[0] = LimCC(bufB[i]);
+                d[1] = LimCC(bufG[i]);
+                d[2] = LimCC(bufR[i]);
+                d += 4;
+            }
+
+            Size s = (Size) size;
+            BitmapData data = bmpY.LockBits(new Rectangle(Point.Empty, s), ImageLockMode.WriteOnly, PixelFormat.Format32bppRgb);
+            try
+            {
+                // Rows are copied one by one in case the bitmap pads them.
+                for (int y = 0; y < s.Height; y++)
+                {
+                    Module1.memcpy((byte*) data.Scan0 + (long) y * data.Stride, bufY + y * s.Width * 4, (uint) (s.Width * 4));
+                }
+            }
+            finally
+            {
+                bmpY.UnlockBits(data);
+            }
+        }
 
         private byte LimCC(double val)
         {
