@@ -253,9 +253,9 @@ namespace NBSCLib
                 delayYraw=new RingBuffer<double>(2 + (int)(delayYCRight));
             }
 
-            // Holds one line of samples so the line comb can compare each sample with the one a
-            // line earlier.
-            delayComb = new RingBuffer<double>(2 + samplesPerLine);
+            // Holds one line of samples and the current one, so the line comb can compare each
+            // sample with the one exactly a line earlier.
+            delayComb = new RingBuffer<double>(1 + samplesPerLine);
 
             // Decoding starts at a random line, so the frame lock has to pull the raster into
             // place.
@@ -812,10 +812,10 @@ namespace NBSCLib
 
                         if ( Reader.Channels > 1 && sndBuf != null)
                         {
-                            // 8-bit samples go out as the high byte of a 16-bit sample with a zero
-                            // low byte.
+                            // 8-bit samples are read as 0..255; less 128 they go out as the high
+                            // byte of a 16-bit sample with a zero low byte.
                             sndBuf.WriteByte((byte)0);
-                            sndBuf.WriteByte((byte)(sampleBufS[1] >> 8));
+                            sndBuf.WriteByte((byte)(sampleBufS[1] - 128));
                         }
                     }
                 }
@@ -930,7 +930,7 @@ namespace NBSCLib
                 if (Reader.Channels > 1 && sndBuf != null)
                 {
                     sndBuf.WriteByte((byte)0);
-                    sndBuf.WriteByte((byte)(sampleBufS[1] >> 8));
+                    sndBuf.WriteByte((byte)(sampleBufS[1] - 128));
                 }
             }
             else
