@@ -17,7 +17,7 @@ namespace NBSCLib.Tests
         private static Bitmap Scope(Action<ScopeControl_Simple> settings)
         {
             // Decoder line 0 is the first line without a line pulse, recording line 30.
-            string path = Recording.Write(16, 1, 40, (n, c) => Recording.Picture(n, (line, frac) => line == 3 ? 0.25 : 0.1));
+            string path = Recording.Write(16, 1, 48, (n, c) => Recording.Picture(n, (line, frac) => line == 3 ? 0.25 : 0.1));
             using (Form form = new Form())
             using (NBSCDecoder decoder = new NBSCDecoder(NBSCFormat.CreateStandard(NBSCStandard.NBTV_Club), new LazyWaveReader(path), false, new ApertureDefinition(1, 1)))
             {
@@ -25,7 +25,7 @@ namespace NBSCLib.Tests
                 settings(scope);
                 form.Controls.Add(scope);
                 form.Show();
-                for (int i = 0; i < 30; i++)
+                for (int i = 0; i < 40; i++)
                     decoder.DecodeFrame(false, null);
 
                 decoder.ScopeList.Add(scope);
