@@ -21,30 +21,22 @@ namespace NBSCLibCpp
         public unsafe double* Pixels => pixels;
 
         /// <summary>
-        /// The sum of repetitions apertures, each one pixel further right.
+        /// ApertureStamp's sum of repetitions apertures, each one pixel further right.
         /// </summary>
         public unsafe ApertureStampCpp(int repetitions, NBSCLib.Aperture aperture)
         {
             this.repetitions = repetitions;
-            int width = aperture.Size.Width + repetitions - 1;
-            int height = aperture.Size.Height;
-            size = new Size(width, height);
+            NBSCLib.ApertureStamp stamp = new NBSCLib.ApertureStamp(repetitions, aperture);
+            int width = stamp.Size.Width;
+            int height = stamp.Size.Height;
+            size = stamp.Size;
 
             pixels = (double*) Module1.@new((uint) (width * height * 8));
             for (int x = 0; x < width; x++)
             {
                 for (int y = 0; y < height; y++)
                 {
-                    double sum = 0.0;
-                    for (int i = 0; i < repetitions; i++)
-                    {
-                        if (x - i >= 0 && x - i < aperture.Size.Width)
-                        {
-                            sum += aperture.Pixels[x - i, y];
-                        }
-                    }
-
-                    pixels[x + y * width] = sum;
+                    pixels[x + y * width] = stamp.Pixels[x, y];
                 }
             }
         }

@@ -21,31 +21,23 @@ namespace NBSCLibCppInt
         public unsafe int* Pixels => pixels;
 
         /// <summary>
-        /// The sum of repetitions apertures, each one pixel further right, with eight fractional
-        /// bits (weight * 256).
+        /// ApertureStamp's sum of repetitions apertures, each one pixel further right, with eight
+        /// fractional bits (weight * 256).
         /// </summary>
         public unsafe ApertureStampCppInt(int repetitions, NBSCLib.Aperture aperture)
         {
             this.repetitions = repetitions;
-            int width = aperture.Size.Width + repetitions - 1;
-            int height = aperture.Size.Height;
-            size = new Size(width, height);
+            NBSCLib.ApertureStamp stamp = new NBSCLib.ApertureStamp(repetitions, aperture);
+            int width = stamp.Size.Width;
+            int height = stamp.Size.Height;
+            size = stamp.Size;
 
             pixels = (int*) Module1.@new((uint) (width * height * 4));
             for (int x = 0; x < width; x++)
             {
                 for (int y = 0; y < height; y++)
                 {
-                    double sum = 0.0;
-                    for (int i = 0; i < repetitions; i++)
-                    {
-                        if (x - i >= 0 && x - i < aperture.Size.Width)
-                        {
-                            sum += aperture.Pixels[x - i, y];
-                        }
-                    }
-
-                    pixels[x + y * width] = (int) Math.Round(sum * 256.0);
+                    pixels[x + y * width] = (int) Math.Round(stamp.Pixels[x, y] * 256.0);
                 }
             }
         }
