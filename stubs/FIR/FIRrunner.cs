@@ -20,9 +20,6 @@ namespace FIR
         /// </summary>
         public double Add(double x)
         {
-            if (taps.Length == 0)
-                return 0;
-
             history[pos] = x;
 
             double sum = 0;

@@ -49,11 +49,6 @@ namespace LazyWaveStreams
                 }
             }
 
-            if (channels == 0)
-                throw new InvalidDataException("No fmt chunk before the data");
-            if (bitsPerSample != 8 && bitsPerSample != 16)
-                throw new InvalidDataException("Only 8 or 16 bit samples are read");
-
             positions = new long[channels];
         }
 
