@@ -18,8 +18,12 @@ namespace NBSCExample
             {
                 Console.WriteLine("Usage: NBSCExample RECORDING.wav STANDARD OUTFOLDER");
                 Console.WriteLine("Playback formats:");
-                foreach (NBSCFormat f in NBSCFormat.GetAllStandardFormats(NBSCFormatType.Playback))
-                    Console.WriteLine("  " + f);
+                foreach (NBSCStandard s in Enum.GetValues(typeof(NBSCStandard)))
+                {
+                    NBSCFormat f = NBSCFormat.CreateStandard(s);
+                    if ((f.Type & NBSCFormatType.Playback) != 0)
+                        Console.WriteLine("  " + s + "  " + f);
+                }
                 return 1;
             }
 
