@@ -188,19 +188,27 @@ namespace NBSCLibCpp
                 d += 4;
             }
 
-            Size s = (Size) size;
-            BitmapData data = bmpY.LockBits(new Rectangle(Point.Empty, s), ImageLockMode.WriteOnly, PixelFormat.Format32bppRgb);
+            CopyToBitmap(bmpY, bufY);
+        }
+
+        /// <summary>
+        /// Copies 32-bit pixels, row after row, into the bitmap in one lock; the fixed-point
+        /// buffer shares it.
+        /// </summary>
+        internal static unsafe void CopyToBitmap(Bitmap bmp, byte* src)
+        {
+            BitmapData data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppRgb);
             try
             {
                 // Rows are copied one by one in case the bitmap pads them.
-                for (int y = 0; y < s.Height; y++)
+                for (int y = 0; y < bmp.Height; y++)
                 {
-                    Module1.memcpy((byte*) data.Scan0 + (long) y * data.Stride, bufY + y * s.Width * 4, (uint) (s.Width * 4));
+                    Module1.memcpy((byte*) data.Scan0 + (long) y * data.Stride, src + y * bmp.Width * 4, (uint) (bmp.Width * 4));
                 }
             }
             finally
             {
-                bmpY.UnlockBits(data);
+                bmp.UnlockBits(data);
             }
         }
 

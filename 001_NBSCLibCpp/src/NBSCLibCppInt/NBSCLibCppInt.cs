@@ -176,7 +176,7 @@ namespace NBSCLibCppInt
 
         /// <summary>
         /// Converts the planes to bytes in the bitmap's blue, green, red order and copies them
-        /// into the bitmap in one lock.
+        /// into the bitmap as the double buffer does.
         /// </summary>
         public unsafe void BuffersToImage()
         {
@@ -189,20 +189,7 @@ namespace NBSCLibCppInt
                 d += 4;
             }
 
-            Size s = (Size) size;
-            BitmapData data = bmpY.LockBits(new Rectangle(Point.Empty, s), ImageLockMode.WriteOnly, PixelFormat.Format32bppRgb);
-            try
-            {
-                // Rows are copied one by one in case the bitmap pads them.
-                for (int y = 0; y < s.Height; y++)
-                {
-                    Module1.memcpy((byte*) data.Scan0 + (long) y * data.Stride, bufY + y * s.Width * 4, (uint) (s.Width * 4));
-                }
-            }
-            finally
-            {
-                bmpY.UnlockBits(data);
-            }
+            NBSCLibCpp.PixelOutBufferCpp.CopyToBitmap(bmpY, bufY);
         }
 
         private byte LimCC(int val)
