@@ -9,7 +9,7 @@ namespace NBSCLib
     /// Scope that plots eleven signal components as polylines onto an off-screen bitmap and copies
     /// it to the screen when painted.
     /// </summary>
-    public class ScopeControl_Simple : Control, IScope, IDisposable
+    public class ScopeControl_Simple : Control, IScope
     {
         /// <summary>
         /// Size of each point buffer. All eleven buffers share one write index, bufPtr.
@@ -123,10 +123,14 @@ namespace NBSCLib
 
         /// <summary>
         /// Resizing throws away all traces and starts again from a black bitmap of the new size.
-        /// When either dimension is zero, no new bitmaps are made.
+        /// When either dimension is zero, the old bitmaps are kept until the control has a size
+        /// again.
         /// </summary>
         protected void NewBmp()
         {
+            if ((this.Width <= 0) || (this.Height <= 0))
+                return;
+
             if (bmp != null)
             {
                 bmp.Dispose();
@@ -228,6 +232,7 @@ namespace NBSCLib
 				ImageAttributes ia = new ImageAttributes();
 				ia.SetColorMatrix(cm);				
 				g2.DrawImage(bmp, new Rectangle(Point.Empty, bmp.Size), 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, ia);
+				ia.Dispose();
 
 				Bitmap t = bmp;
 				bmp = bmp2;
@@ -310,10 +315,10 @@ namespace NBSCLib
         }
 
         /// <summary>
-        /// Releases the GDI+ bitmaps, Graphics objects and pens made in the constructor and in
-        /// NewBmp.
+        /// Releases the GDI+ bitmaps, Graphics objects, pens and brush made in the constructor and in
+        /// NewBmp. Dispose calls it.
         /// </summary>
-        void IDisposable.Dispose()
+        void ReleaseGdiObjects()
         {
             if (bmp != null)
             {
@@ -332,6 +337,10 @@ namespace NBSCLib
                 g2.Dispose();
             }
 
+            if (pBB != null)
+            {
+                pBB.Dispose();
+            }
             if (pY != null)
             {
                 pY.Dispose();
@@ -368,13 +377,21 @@ namespace NBSCLib
             {
                 pSyncTip.Dispose();
             }
+            if (pBurst != null)
+            {
+                pBurst.Dispose();
+            }
+            if (bBack != null)
+            {
+                bBack.Dispose();
+            }
         }
 
         private void FlushBuf(bool restart)
         {
-            // DrawLines is called only when more than two points are buffered. Below that, a
-            // restart just drops the points.
-            if (bufPtr > 2)
+            // DrawLines is called once more than two points are buffered, or on a restart once two
+            // are. Below that, a restart just drops the point.
+            if ((bufPtr > 2) || (restart && (bufPtr > 1)))
             {
                 if (showBB) g.DrawLines(pBB, Slice(bufBB));
                 if (showY ) g.DrawLines(pY , Slice(bufY) );
@@ -543,6 +560,7 @@ namespace NBSCLib
 				{
 					components.Dispose();
 				}
+				ReleaseGdiObjects();
 			}
 			base.Dispose( disposing );
 		}

@@ -12,9 +12,10 @@ namespace NBSCLib.Tests
 
         /// <summary>
         /// Decodes a locked recording whose decoder line 5 is grey 0.25 and every other line 0.1,
-        /// through a shown scope plotting luma only, and reads the screen back.
+        /// through a shown scope plotting luma only, and reads the screen back. Minimised, the scope
+        /// is sized to zero height for one frame first.
         /// </summary>
-        private static Bitmap Scope(Action<ScopeControl_Simple> settings)
+        private static Bitmap Scope(Action<ScopeControl_Simple> settings, bool minimised = false)
         {
             // Decoder line 0 is the first line without a line pulse, recording line 30.
             string path = Recording.Write(16, 1, 48, (n, c) => Recording.Picture(n, (line, frac) => line == 3 ? 0.25 : 0.1));
@@ -29,12 +30,18 @@ namespace NBSCLib.Tests
                     decoder.DecodeFrame(false, null);
 
                 decoder.ScopeList.Add(scope);
+                if (minimised)
+                {
+                    scope.Height = 0;
+                    decoder.DecodeFrame(false, null);
+                    scope.Height = Height;
+                }
                 for (int i = 0; i < 5; i++)
                     decoder.DecodeFrame(false, null);
 
                 Bitmap shot = new Bitmap(Width, Height);
                 scope.DrawToBitmap(shot, new Rectangle(0, 0, Width, Height));
-                ((IDisposable)scope).Dispose();
+                scope.Dispose();
                 return shot;
             }
         }
@@ -62,6 +69,14 @@ namespace NBSCLib.Tests
             Bitmap single = Scope(s => s.ShowSingleLine = 5);
             Assert.True(Trace(single, Width / 2, 0.518));
             Assert.False(Trace(single, Width / 2, 0.207));
+        }
+
+        [Fact]
+        public void TracesComeBackAfterZeroSize()
+        {
+            Bitmap shot = Scope(s => { }, true);
+            Assert.True(Trace(shot, Width / 2, 0.518));
+            Assert.True(Trace(shot, Width / 2, 0.207));
         }
 
         [Fact]
