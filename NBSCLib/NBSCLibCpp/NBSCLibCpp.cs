@@ -31,7 +31,7 @@ namespace NBSCLibCpp
             int height = stamp.Size.Height;
             size = stamp.Size;
 
-            pixels = (double*) Module1.@new((uint) (width * height * 8));
+            pixels = (double*) CRuntime.@new((uint) (width * height * 8));
             for (int x = 0; x < width; x++)
             {
                 for (int y = 0; y < height; y++)
@@ -41,16 +41,16 @@ namespace NBSCLibCpp
             }
         }
 
-        private void dj()
+        private void ReleaseAll()
         {
-            dk();
+            ReleaseNative();
         }
 
-        private unsafe void dk()
+        private unsafe void ReleaseNative()
         {
             // Runs on both dispose paths, so this releases the array whether or not disposing is
             // true.
-            Module1.delete(pixels);
+            CRuntime.delete(pixels);
             pixels = null;
         }
 
@@ -62,11 +62,11 @@ namespace NBSCLibCpp
         {
             if (disposing)
             {
-                dj();
+                ReleaseAll();
                 return;
             }
 
-            dk();
+            ReleaseNative();
         }
 
         public void Dispose()
@@ -111,11 +111,11 @@ namespace NBSCLibCpp
             size = s;
             pixelCount = s.Width * s.Height;
 
-            bufY = (byte*) Module1.@new((uint) (pixelCount * 4));
-            bufR = (double*) Module1.@new((uint) (pixelCount * 8));
-            bufG = (double*) Module1.@new((uint) (pixelCount * 8));
-            bufB = (double*) Module1.@new((uint) (pixelCount * 8));
-            Module1.memset(bufY, 0, (uint) (pixelCount * 4));
+            bufY = (byte*) CRuntime.@new((uint) (pixelCount * 4));
+            bufR = (double*) CRuntime.@new((uint) (pixelCount * 8));
+            bufG = (double*) CRuntime.@new((uint) (pixelCount * 8));
+            bufB = (double*) CRuntime.@new((uint) (pixelCount * 8));
+            CRuntime.memset(bufY, 0, (uint) (pixelCount * 4));
             ClearBuffers();
 
             bmpY = new Bitmap(s.Width, s.Height, PixelFormat.Format32bppRgb);
@@ -203,7 +203,7 @@ namespace NBSCLibCpp
                 // Rows are copied one by one in case the bitmap pads them.
                 for (int y = 0; y < bmp.Height; y++)
                 {
-                    Module1.memcpy((byte*) data.Scan0 + (long) y * data.Stride, src + y * bmp.Width * 4, (uint) (bmp.Width * 4));
+                    CRuntime.memcpy((byte*) data.Scan0 + (long) y * data.Stride, src + y * bmp.Width * 4, (uint) (bmp.Width * 4));
                 }
             }
             finally
@@ -230,45 +230,45 @@ namespace NBSCLibCpp
                 }
                 else
                 {
-                    result = (byte) ((uint) val & byte.MaxValue);
+                    result = (byte) val;
                 }
             }
 
             return result;
         }
 
-        private void dl()
+        private void ReleaseAll()
         {
             // The bitmap is a managed object, so it is disposed only when disposing is true.
             bmpY?.Dispose();
-            dm();
+            ReleaseNative();
         }
 
-        private unsafe void dm()
+        private unsafe void ReleaseNative()
         {
             // Each pointer is nulled after delete so a second call does not free the same block
             // twice.
             if (bufY != null)
             {
-                Module1.delete(bufY);
+                CRuntime.delete(bufY);
             }
 
             bufY = null;
             if (bufR != null)
             {
-                Module1.delete(bufR);
+                CRuntime.delete(bufR);
             }
 
             bufR = null;
             if (bufG != null)
             {
-                Module1.delete(bufG);
+                CRuntime.delete(bufG);
             }
 
             bufG = null;
             if (bufB != null)
             {
-                Module1.delete(bufB);
+                CRuntime.delete(bufB);
             }
 
             bufB = null;
@@ -280,9 +280,9 @@ namespace NBSCLibCpp
         /// </summary>
         public unsafe void ClearBuffers()
         {
-            Module1.memset(bufR, 0, (uint) (pixelCount * 8));
-            Module1.memset(bufG, 0, (uint) (pixelCount * 8));
-            Module1.memset(bufB, 0, (uint) (pixelCount * 8));
+            CRuntime.memset(bufR, 0, (uint) (pixelCount * 8));
+            CRuntime.memset(bufG, 0, (uint) (pixelCount * 8));
+            CRuntime.memset(bufB, 0, (uint) (pixelCount * 8));
         }
 
         public Image Image => bmpY;
@@ -291,11 +291,11 @@ namespace NBSCLibCpp
         {
             if (disposing)
             {
-                dl();
+                ReleaseAll();
                 return;
             }
 
-            dm();
+            ReleaseNative();
         }
 
         public void Dispose()

@@ -32,7 +32,7 @@ namespace NBSCLibCppInt
             int height = stamp.Size.Height;
             size = stamp.Size;
 
-            pixels = (int*) Module1.@new((uint) (width * height * 4));
+            pixels = (int*) CRuntime.@new((uint) (width * height * 4));
             for (int x = 0; x < width; x++)
             {
                 for (int y = 0; y < height; y++)
@@ -42,16 +42,16 @@ namespace NBSCLibCppInt
             }
         }
 
-        private void dn()
+        private void ReleaseAll()
         {
-            dp();
+            ReleaseNative();
         }
 
-        private unsafe void dp()
+        private unsafe void ReleaseNative()
         {
             // Runs on both dispose paths, so the array is released whether or not disposing is
             // true.
-            Module1.delete(pixels);
+            CRuntime.delete(pixels);
             pixels = null;
         }
 
@@ -59,11 +59,11 @@ namespace NBSCLibCppInt
         {
             if (disposing)
             {
-                dn();
+                ReleaseAll();
                 return;
             }
 
-            dp();
+            ReleaseNative();
         }
 
         public void Dispose()
@@ -108,11 +108,11 @@ namespace NBSCLibCppInt
             size = s;
             pixelCount = s.Width * s.Height;
 
-            bufY = (byte*) Module1.@new((uint) (pixelCount * 4));
-            bufR = (int*) Module1.@new((uint) (pixelCount * 4));
-            bufG = (int*) Module1.@new((uint) (pixelCount * 4));
-            bufB = (int*) Module1.@new((uint) (pixelCount * 4));
-            Module1.memset(bufY, 0, (uint) (pixelCount * 4));
+            bufY = (byte*) CRuntime.@new((uint) (pixelCount * 4));
+            bufR = (int*) CRuntime.@new((uint) (pixelCount * 4));
+            bufG = (int*) CRuntime.@new((uint) (pixelCount * 4));
+            bufB = (int*) CRuntime.@new((uint) (pixelCount * 4));
+            CRuntime.memset(bufY, 0, (uint) (pixelCount * 4));
             ClearBuffers();
 
             bmpY = new Bitmap(s.Width, s.Height, PixelFormat.Format32bppRgb);
@@ -217,37 +217,37 @@ namespace NBSCLibCppInt
             return result;
         }
 
-        private void dq()
+        private void ReleaseAll()
         {
             // The bitmap is managed, so it is disposed only when disposing is true.
             bmpY?.Dispose();
-            dr();
+            ReleaseNative();
         }
 
-        private unsafe void dr()
+        private unsafe void ReleaseNative()
         {
             // Pointers are nulled after delete so repeated disposal does not free a block twice.
             if (bufY != null)
             {
-                Module1.delete(bufY);
+                CRuntime.delete(bufY);
             }
 
             bufY = null;
             if (bufR != null)
             {
-                Module1.delete(bufR);
+                CRuntime.delete(bufR);
             }
 
             bufR = null;
             if (bufG != null)
             {
-                Module1.delete(bufG);
+                CRuntime.delete(bufG);
             }
 
             bufG = null;
             if (bufB != null)
             {
-                Module1.delete(bufB);
+                CRuntime.delete(bufB);
             }
 
             bufB = null;
@@ -259,9 +259,9 @@ namespace NBSCLibCppInt
         /// </summary>
         public unsafe void ClearBuffers()
         {
-            Module1.memset(bufR, 0, (uint) (pixelCount * 4));
-            Module1.memset(bufG, 0, (uint) (pixelCount * 4));
-            Module1.memset(bufB, 0, (uint) (pixelCount * 4));
+            CRuntime.memset(bufR, 0, (uint) (pixelCount * 4));
+            CRuntime.memset(bufG, 0, (uint) (pixelCount * 4));
+            CRuntime.memset(bufB, 0, (uint) (pixelCount * 4));
         }
 
         public Image Image => bmpY;
@@ -270,11 +270,11 @@ namespace NBSCLibCppInt
         {
             if (disposing)
             {
-                dq();
+                ReleaseAll();
                 return;
             }
 
-            dr();
+            ReleaseNative();
         }
 
         public void Dispose()

@@ -6,22 +6,22 @@ using System.Security;
 /// Thin bindings to the C runtime; every native buffer in both pixel-buffer libraries is allocated
 /// and freed through these.
 /// </summary>
-internal static unsafe class Module1
+internal static unsafe class CRuntime
 {
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "memcpy", SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern void* memcpy(void* p0, void* p1, uint p2);
+    public static extern void* memcpy(void* destination, void* source, uint count);
 
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "memset", SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern void* memset(void* p0, int p1, uint p2);
+    public static extern void* memset(void* destination, int value, uint count);
 
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "??3@YAXPAX@Z", SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern void delete(void* p0);
+    public static extern void delete(void* block);
 
     /// <summary>
     /// The size argument is a byte count, so callers multiply element counts by the element width.
@@ -29,5 +29,5 @@ internal static unsafe class Module1
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "??2@YAPAXI@Z", SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern void* @new(uint p0);
+    public static extern void* @new(uint size);
 }
