@@ -306,14 +306,14 @@ namespace NBSCLib
 
                
 
-                double newG;
+                double newC;
 
                 double newCBurst;
-                GetSample(out newYraw, out newY, out newG, out newCBurst, sndBuf);
+                GetSample(out newYraw, out newY, out newC, out newCBurst, sndBuf);
 
                 // Fixed gain applied to both luma and chroma before filtering.
                 newY *= 1.45;
-                newG *= 1.45;
+                newC *= 1.45;
 
                
 
@@ -321,7 +321,7 @@ namespace NBSCLib
                 if (firY != null)
                     newY = firY.AddSample(newY);
                 if (firC != null)
-                    newG = firC.AddSample(newG);
+                    newC = firC.AddSample(newC);
                 if (firCburst != null)
                     newCBurst = firCburst.AddSample(newCBurst);
 
@@ -339,8 +339,8 @@ namespace NBSCLib
                 
                 if (delayC != null)
                 {
-                    delayC.Add(newG);
-                    newG = delayC[0];
+                    delayC.Add(newC);
+                    newC = delayC[0];
                 }
                 if (delayCburst != null)
                 {
@@ -390,8 +390,8 @@ namespace NBSCLib
                     newVBurst = newCBurst * sin;
                     newUBurst= newCBurst * cos;
 
-                    double newUraw = newG * sU;
-                    double newVraw = newG * sV;
+                    double newUraw = newC * sU;
+                    double newVraw = newC * sV;
 
 
                     if (firU != null)
@@ -472,16 +472,16 @@ namespace NBSCLib
 
                         if (oddSample)
                         {
-                            newU = newG;
+                            newU = newC;
                             newV = lastC;
                         }
                         else
                         {
-                            newV = newG;
+                            newV = newC;
                             newU = lastC;
                         }
 
-                        lastC = newG;
+                        lastC = newC;
                     }
 
                 
@@ -494,7 +494,7 @@ namespace NBSCLib
                 }
                 
 
-                syncTip += -(syncTip / 10) / (double)samplesPerLine;
+                syncTip += -(syncTip / 10) / samplesPerLine;
                 syncLevel = syncTip * 0.98;
 
 
@@ -645,7 +645,7 @@ namespace NBSCLib
                     if (MuteV || (ACC && bColourKiller))
                         newV = 0;
 
-                    double r, g, b,q2 ;
+                    double r, g, b;
 
                     
                         
@@ -658,7 +658,7 @@ namespace NBSCLib
                             // Colour killed: grey from luma only.
                             double v = Limit(0, 1, (newY) * contrast + brightness);
                             b = v;
-                            q2 = v;
+                            g = v;
                             r = v;
                             
 
@@ -667,13 +667,13 @@ namespace NBSCLib
                         {
 
 
-                            q2 = ((2 * newY) - (newV / 2) - (newU / 4));
+                            g = ((2 * newY) - (newV / 2) - (newU / 4));
                                         
                                        
 
                             r = Limit(0, 1, newV * contrast + brightness);
                             b = Limit(0, 1, newU * contrast + brightness);
-                            q2 = Limit(0, 1, q2 * contrast + brightness);
+                            g = Limit(0, 1, g * contrast + brightness);
                                         
                         }
 
@@ -687,7 +687,7 @@ namespace NBSCLib
                             {
                                 newU = -newU;
                                 r = Limit(0, 1, yProc + (0.9563 * newU) + (0.6210 * newV));
-                                q2 = Limit(0, 1, yProc - (0.2721 * newU) - (0.6474 * newV));
+                                g = Limit(0, 1, yProc - (0.2721 * newU) - (0.6474 * newV));
                                 b = Limit(0, 1, yProc - (1.1070 * newU) + (1.7046 * newV));
 
                             }
@@ -695,7 +695,7 @@ namespace NBSCLib
                             {
                                 // Standard YUV-to-RGB coefficients.
                                 r = Limit(0, 1, yProc + 1.13983 * newV);
-                                q2 = Limit(0, 1, yProc - (0.39465 * newU) - (0.5806 * newV));
+                                g = Limit(0, 1, yProc - (0.39465 * newU) - (0.5806 * newV));
                                 b = Limit(0, 1, yProc + 2.03211 * newU);
                             }
 
@@ -703,7 +703,7 @@ namespace NBSCLib
                         else
                         {
                             r = yProc;
-                            q2 = yProc;
+                            g = yProc;
                             b = yProc;
                         }
 
@@ -712,7 +712,7 @@ namespace NBSCLib
 
 
                     foreach(IScope s in ScopeList)
-                        s.Sample(newYraw,yRaw, newG, yU, yV, r, q2, b, syncTip, syncLevel,bColourKillerSq);
+                        s.Sample(newYraw,yRaw, newC, yU, yV, r, g, b, syncTip, syncLevel,bColourKillerSq);
 
                    
 
@@ -720,7 +720,7 @@ namespace NBSCLib
 
 
 
-                    DrawSample(line, linePos, r, q2, b);
+                    DrawSample(line, linePos, r, g, b);
 
 
 
@@ -765,8 +765,7 @@ namespace NBSCLib
 
             int y = line * rasterHeight;
 
-            Point p1 = new Point(lastPx, y);
-            outbuffer.AddPixels(p1, x - lastPx, R, G, B);
+            outbuffer.AddPixels(new Point(lastPx, y), x - lastPx, R, G, B);
 
             
            
@@ -814,7 +813,7 @@ namespace NBSCLib
                         {
                             // 8-bit samples are read as 0..255; less 128 they go out as the high
                             // byte of a 16-bit sample with a zero low byte.
-                            sndBuf.WriteByte((byte)0);
+                            sndBuf.WriteByte(0);
                             sndBuf.WriteByte((byte)(sampleBufS[1] - 128));
                         }
                     }
@@ -864,11 +863,11 @@ namespace NBSCLib
                 {
                     // In the alternate coding the top nine bits are luma and the low seven bits a
                     // type or chroma code.
-                    Y = (double)(((short)(sampleBufS[0] & 0xFF80)) / 16384.0);
+                    Y = (short)(sampleBufS[0] & 0xFF80) / 16384.0;
 
 
                     int btyp = sampleBufS[0] & 0x7F;
-                    C = (double)btyp * 0.0078125;
+                    C = btyp * 0.0078125;
 
                     // Negative luma marks sync; types 3 and 4 set which colour component comes
                     // next, and any other code keeps colour off for the next 100 sync samples.
@@ -896,11 +895,11 @@ namespace NBSCLib
                 }
                 else
                 {
-                    Y = (double)sampleBufS[0] / 32768.0;
+                    Y = sampleBufS[0] / 32768.0;
 
 
                     if (Reader.Channels > 2)
-                        C = (double)sampleBufS[2] / 32768.0;
+                        C = sampleBufS[2] / 32768.0;
                     else
                         C = Y;
                 }
@@ -920,16 +919,16 @@ namespace NBSCLib
                     sampleBufS[i] = reader.Read(i);
 
 
-                Y = (((double)(sampleBufS[0] - 128)) / 128.0);
+                Y = (sampleBufS[0] - 128) / 128.0;
 
                 if (reader.Channels > 2)
-                    C = ((double)(sampleBufS[2] - 128)) / 128.0;
+                    C = (sampleBufS[2] - 128) / 128.0;
                 else
                     C = Y;
 
                 if (Reader.Channels > 1 && sndBuf != null)
                 {
-                    sndBuf.WriteByte((byte)0);
+                    sndBuf.WriteByte(0);
                     sndBuf.WriteByte((byte)(sampleBufS[1] - 128));
                 }
             }
