@@ -97,11 +97,10 @@ namespace NBSCLib
             for (int i = 0; i < pixelCount; i++)
             {
                 
-                // The byte order in memory is blue, green, red, so bufR holds blue; AddPixel and
-                // AddPixels store B into bufR to match.
-                bufY[p++] = LimCC(bufR[i]);
-                bufY[p++] = LimCC(bufG[i]);
+                // The byte order in memory is blue, green, red.
                 bufY[p++] = LimCC(bufB[i]);
+                bufY[p++] = LimCC(bufG[i]);
+                bufY[p++] = LimCC(bufR[i]);
                 p++;
 
             }
@@ -167,9 +166,9 @@ namespace NBSCLib
                     {
                         double a = ap.Pixels[x, y];
 
-                        bufR[q] += (a*B);
+                        bufB[q] += (a*B);
                         bufG[q] += (a*G);
-                        bufB[q] += (a * R);
+                        bufR[q] += (a * R);
 
                     }
 
@@ -222,9 +221,9 @@ namespace NBSCLib
                     {
                         double a = ap.Pixels[x, y];
 
-                        bufR[q] += (a * B);
+                        bufB[q] += (a * B);
                         bufG[q] += (a * G);
-                        bufB[q] += (a * R);
+                        bufR[q] += (a * R);
 
                     }
 
