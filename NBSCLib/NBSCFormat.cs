@@ -259,9 +259,8 @@ namespace NBSCLib
 			{
 				// The subcarrier frequency must be positive. A negative value never reaches the
 				// 1e-4 bound.
-				double freq = freqColourSubCarrier;
 				// One subcarrier period. At 15000 Hz it is 66.7 µs.
-				tLineSync = 1.0 / freq;
+				tLineSync = 1.0 / freqColourSubCarrier;
 				// The period is doubled until it reaches 100 µs, so the reference spans a whole
 				// power-of-two number of subcarrier cycles. At 15000 Hz, 66.7 µs becomes 133.3 µs
 				// (2 cycles). At 15600 Hz, 64.1 µs becomes 128.2 µs.
